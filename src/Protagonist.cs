@@ -131,7 +131,7 @@ namespace Transfer {
             // At most one hit applies per call, and hits received while invincible are dropped,
             // because the list is cleared afterwards.
             foreach (Damage damage in colliderInfo.accumulatedDamage) {
-                if (damage.source == DamageSource.PLAYER || invincible) {
+                if (damage.source == DamageSource.Ally || invincible) {
                     continue;
                 }
 
