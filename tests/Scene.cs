@@ -43,6 +43,14 @@ namespace Transfer.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// The status lines of an example's output, the first one printed before any command.
+        /// </summary>
+        protected static string[] Status(string output)
+        {
+            return Array.FindAll(output.Split('\n'), line => line.StartsWith("frame"));
+        }
+
         protected static T Find<T>(string name)
         {
             return GameObject.Find(name).GetComponent<T>();
