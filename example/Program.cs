@@ -123,7 +123,8 @@ namespace Transfer.Example
                     continue;
                 }
                 Rigidbody2D body = actor.GetComponent<Rigidbody2D>();
-                actors.Add(string.Format("{0} {1} hp {2} vel {3} gravity {4} {5}", name, actor.power, actor.health, body.velocity, body.gravityScale, body.isKinematic ? "kinematic" : "dynamic"));
+                actors.Add(string.Format("{0} {1} hp {2} state {3} vel {4} gravity {5} {6}", name, actor.power, actor.health, actor.GetComponent<Animator>().currentState,
+                    body.velocity, body.gravityScale, body.isKinematic ? "kinematic" : "dynamic"));
                 if (protagonist.crosshair.activeInHierarchy && (protagonist.crosshair.transform.position - actor.transform.position).magnitude < 0.001f)
                 {
                     target = name;
