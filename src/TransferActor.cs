@@ -28,9 +28,9 @@ namespace Transfer
         public float movementSpeed;
         /// <summary>
         /// In UpdateWalk and UpdateFly the false value moves right or up and true moves left or
-        /// down, opposite to this note.
+        /// down.
         /// </summary>
-        public bool movementDirection;   // left is false, right is true
+        public bool movementDirection;   // right is false, left is true
 
         // power
         public Power power;
@@ -156,7 +156,7 @@ namespace Transfer
             {
                 // Throws if the scene has no Protagonist.
                 var p = FindObjectOfType<Protagonist>();
-                this.movementDirection = (p.transform.position.x >= this.transform.position.x);
+                this.movementDirection = (p.transform.position.x < this.transform.position.x);
             }
         }
 
