@@ -110,7 +110,7 @@ namespace UnityEngine
         public static float time { get { return frameCount * deltaTime; } }
     }
 
-    public enum KeyCode { None, Tab, Escape, K, P, R }
+    public enum KeyCode { Tab, Escape, K, P, R }
 
     /// <summary>
     /// The host sets axes, presses and the mouse; presses last one frame.
