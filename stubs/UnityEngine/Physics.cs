@@ -23,10 +23,15 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
 
-        internal Vector2 Min { get { Vector2 a = Corner(-1), b = Corner(1); return new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y)); } }
-        internal Vector2 Max { get { Vector2 a = Corner(-1), b = Corner(1); return new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y)); } }
-
-        private Vector2 Corner(float sign) { return transform.TransformPoint(offset + size * (sign / 2)); }
+        /// <summary>
+        /// The world corners, from both transformed corners so a mirrored box keeps min below max.
+        /// </summary>
+        internal void GetBounds(out Vector2 min, out Vector2 max)
+        {
+            Vector2 a = transform.TransformPoint(offset - size / 2), b = transform.TransformPoint(offset + size / 2);
+            min = new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y));
+            max = new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y));
+        }
     }
 
     public class EdgeCollider2D : Collider2D
@@ -63,7 +68,9 @@ namespace UnityEngine
             List<BoxCollider2D> now = new List<BoxCollider2D>();
             foreach (BoxCollider2D box in FindObjectsOfType<BoxCollider2D>())
             {
-                if (box.enabled && box.gameObject.activeInHierarchy && box.gameObject != gameObject && Contains((box.Min + box.Max) / 2))
+                Vector2 min, max;
+                box.GetBounds(out min, out max);
+                if (box.enabled && box.gameObject.activeInHierarchy && box.gameObject != gameObject && Contains((min + max) / 2))
                 {
                     now.Add(box);
                     Engine.SendToObject(gameObject, "OnTriggerStay2D", box);
@@ -107,7 +114,9 @@ namespace UnityEngine
                 EdgeCollider2D edge = collider as EdgeCollider2D;
                 if (box != null)
                 {
-                    hit = RayBox(origin, direction, box.Min, box.Max);
+                    Vector2 min, max;
+                    box.GetBounds(out min, out max);
+                    hit = RayBox(origin, direction, min, max);
                 }
                 for (int i = 0; edge != null && i + 1 < edge.points.Length; i++)
                 {
