@@ -273,7 +273,7 @@ namespace Transfer {
 
                 // The loop clip starts only once the source is idle, so it follows the
                 // TransferStart clip.
-                if (!audioSource.isPlaying) {
+                if (swapping && !audioSource.isPlaying) {
                     audioSource.clip = AudioPlayer.GetClip(AudioPlayer.Clip.TransferLoop);
                     audioSource.Play();
                 }

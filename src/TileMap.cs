@@ -33,7 +33,8 @@ namespace Transfer
 
         /// <summary>
         /// Called before any use, because serialization callbacks can run before Awake has set
-        /// anything up.
+        /// anything up; those callbacks may not call GetComponent or make a GameObject, so they
+        /// make only the dictionary.
         /// </summary>
         public void Init()
         {
@@ -58,7 +59,10 @@ namespace Transfer
 
         public void OnBeforeSerialize()
         {
-            Init();
+            if (collision == null)
+            {
+                collision = new Dictionary<IVector2, bool>();
+            }
 
             // serialize dictionaries
             collisionKeys_ = new List<IVector2>(collision.Keys);

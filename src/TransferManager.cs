@@ -23,7 +23,7 @@ namespace Transfer
                     continue;
                 }
 
-                // ignore objects in a static field
+                // ignore objects in a static field, unless told to ignore static fields
                 ColliderInfo colliderInfo = trans.GetColliderInfo();
                 bool inStaticField = false;
                 for(int j = 0; j < staticFields.Length && !inStaticField; j ++)
@@ -33,7 +33,7 @@ namespace Transfer
                         inStaticField = true;
                     }
                 }
-                if(inStaticField)
+                if(inStaticField && !ignoreStatic)
                 {
                     continue;
                 }

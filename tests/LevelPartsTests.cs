@@ -28,6 +28,9 @@ namespace Transfer.Tests
         [Fact]
         public void TileMapTracesLoopsAndKeepsItsGridThroughSerialization()
         {
+            new GameObject("new map").AddComponent<TileMap>().OnBeforeSerialize();
+            Assert.Null(GameObject.Find("LinesCollider"));
+
             TileMap map = NewTileMap((0, 0), (1, 0));
             Assert.Equal(new[] { "1,1 0,1 0,0 1,0 2,0 2,1 1,1" }, Loops());
 
