@@ -181,11 +181,11 @@ namespace Transfer {
 
             // Short 0.05-unit probe offset 0.25 units sideways by facing and 0.41 up; its result
             // only drives the push animation, not velocity.
-            RaycastHit2D flagTest = Physics2D.Raycast(new Vector2((touchDetector.facing ? -1 : 1) * 0.25f + transform.position.x, 0.41f + transform.position.y), touchDetector.facing ? (Vector2.right) : (-Vector2.right), 0.05f);
+            RaycastHit2D pushTest = Physics2D.Raycast(new Vector2((touchDetector.facing ? -1 : 1) * 0.25f + transform.position.x, 0.41f + transform.position.y), touchDetector.facing ? (Vector2.right) : (-Vector2.right), 0.05f);
             bool isPushing = false;
-            if (flagTest.collider != null) {
+            if (pushTest.collider != null) {
                 // This local hides the colliderInfo field inside this block.
-                ColliderInfo colliderInfo = flagTest.collider.gameObject.GetComponent<ColliderInfo>();
+                ColliderInfo colliderInfo = pushTest.collider.gameObject.GetComponent<ColliderInfo>();
                 if (colliderInfo != null && !colliderInfo.heavy && touchDetector.isTouchingDown && Mathf.Abs(movement) > 0.1f) {
                     isPushing = true;
                 }
