@@ -163,7 +163,7 @@ namespace Transfer {
 
         public void UpdateMovement() {
             // Cache velocity
-            Vector2 velocity = new Vector2(rigidbody2d.velocity.x, rigidbody2d.velocity.y);
+            Vector2 velocity = rigidbody2d.velocity;
 
             // Jumping
             protagonistAnimator.SetJumping(!touchDetector.isTouchingDown);
@@ -253,9 +253,7 @@ namespace Transfer {
                 // Target must be within transferRadius of the player and within
                 // mouseTransferRadius of the cursor.
                 if (transferrable && (transform.position - transferrable.transform.position).magnitude <= transferRadius && (mousePosition - transferrable.transform.position).magnitude <= mouseTransferRadius) {
-                    Transform transferrableTransform = transferrable.GetComponent<Transform>();
-
-                    crosshair.transform.position = transferrableTransform.position;
+                    crosshair.transform.position = transferrable.transform.position;
 
                     if (Input.GetMouseButtonDown(0)) { // left click
                         // Held before SetPower overwrites the object's power, so the two powers
